@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
+using UnityEngine.SceneManagement;
 
 public class BattlePlacement : MonoBehaviour
 {
@@ -61,6 +62,11 @@ public class BattlePlacement : MonoBehaviour
     {
         SwitchTeam("TeamA");
         Audio = GetComponent<AudioSource>();
+    }
+
+    private void Start()
+    {
+        InitializeUI();
     }
 
     public void InitializeUI()
@@ -162,6 +168,19 @@ public class BattlePlacement : MonoBehaviour
         }
 
         UpdateInterface();
+    }
+    #endregion
+
+    #region Play
+    public void Play()
+    {
+        GameManager.Instance.TeamA = TeamA;
+        GameManager.Instance.TeamB = GameManager.Instance.Sandbox ? TeamB : Levels.GameLevels[GameManager.Instance.CurrentLevel - 1].TeamB;
+        GameManager.Instance.SessionStatus = 1;
+        GameManager.Instance.Objectives = 1;
+        GameManager.Instance.GameStatus = "Playing";
+
+        SceneManager.LoadScene(4);
     }
     #endregion
 

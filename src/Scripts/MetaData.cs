@@ -129,6 +129,7 @@ public class MetaData : MonoBehaviour {
         CacheRankData();
         CacheCharacterData(OrcsData, "Orcs", Orcs);
         CacheCharacterData(KnightsData, "Knights", Knights);
+        CacheCharacterData(SkeletonsData, "Skeletons", Skeletons);
         CacheCharacterData(GoblinsData, "Goblins", Goblins);
     }
 
@@ -139,7 +140,7 @@ public class MetaData : MonoBehaviour {
 
         XmlNode _Characters = _xml.LastChild;
 
-        for (int i = 0; i < _Characters.ChildNodes.Count - 1; i++)
+        for (int i = 0; i < _Characters.ChildNodes.Count; i++)
         {
             XmlNode character = _Characters.ChildNodes[i];
             string _name = character["name"].InnerText;
