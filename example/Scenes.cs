@@ -197,7 +197,7 @@ public static class Scenes
         LevelCreator levels = Make("LevelCreator", null, typeof(LevelCreator)).GetComponent<LevelCreator>();
         levels.GameLevels = new[]
         {
-            Level(5, "Orcs", 1, 0, 1, "Orcs", 1, 0, 2, "Skeletons", 1, 1, 1),
+            Level(5, "Skeletons", 1, 0, 1, "Skeletons", 1, 0, 2),
             Level(8, "Knights", 1, 0, 0, "Knights", 2, 0, 1, "Skeletons", 3, 1, 1, "Orcs", 2, 0, 2, "Orcs", 1, 0, 3),
         };
     }
