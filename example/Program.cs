@@ -69,7 +69,8 @@ public static class Program
         else
         {
             Host.RunUntil(() => GameManager.Instance.GameStatus != "Playing", 10f);
-            Console.WriteLine("Bonus: " + battle.BonusCoins.text + " coins, " + battle.BonusXP.text + " XP; level " + GameManager.Instance.GameStatus);
+            Console.WriteLine("Level " + level + ": " + GameManager.Instance.GameStatus +
+                (battle.BonusCoins.text == null ? "" : ", bonus " + battle.BonusCoins.text + " coins, " + battle.BonusXP.text + " XP"));
         }
 
         Console.WriteLine("Back in: " + SceneManager.GetActiveScene().name);
