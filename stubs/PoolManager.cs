@@ -63,7 +63,5 @@ namespace PathologicalGames
                 instance.gameObject.SetActive(false);
             }
         }
-
-        public bool IsSpawned(Transform instance) { return Instances.Contains(instance) && instance.gameObject.activeSelf; }
     }
 }

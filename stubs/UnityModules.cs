@@ -29,7 +29,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public static class Physics
@@ -110,8 +109,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string CurrentState;
-        public void Play(string stateName) { CurrentState = stateName; }
+        public void Play(string stateName) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { length = 1f }; }
     }
 
