@@ -407,9 +407,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void CopyFields(object source, object target, Dictionary<Object, Object> map)
+        static void CopyFields(object source, object target, Dictionary<Object, Object> map, bool all = false)
         {
-            foreach (FieldInfo f in Fields(source.GetType(), false))
+            foreach (FieldInfo f in Fields(source.GetType(), all))
                 f.SetValue(target, CopyValue(f.GetValue(source), map));
         }
 
@@ -453,8 +453,7 @@ namespace UnityEngine
                 }
                 return;
             }
-            foreach (FieldInfo f in Fields(source.GetType(), source.GetType().Assembly == Engine))
-                f.SetValue(target, CopyValue(f.GetValue(source), map));
+            CopyFields(source, target, map, source.GetType().Assembly == Engine);
         }
     }
 
