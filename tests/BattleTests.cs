@@ -76,11 +76,12 @@ public class BattleTests
     public void ALevelVictoryRewardsTheSurvivorsRanksUpSavesAndCompletesTheLevel()
     {
         BattlePlacement placement = Game.Placement(false, Army.ORCS);
-        Object.FindObjectOfType<LevelCreator>().GameLevels[0].TeamB.RemoveAt(1);
         SaveData.Instance.XP = 90;
         Game.Place(placement, 0, 0);
         Game.Place(placement, 1, 1);
         MatrixGrid grid = Game.Play(placement);
+        Host.Run(3f);
+        Game.Units(grid.TeamB_Parent).ForEach(skeleton => skeleton.ReceiveDamage(1000));
 
         Game.Finish(grid);
         Assert.Equal("Warlord VICTORY", grid.StatusMessage.text);

@@ -219,7 +219,7 @@ public class MatrixGrid : MonoBehaviour {
                 break;
 
             case Teams.TEAM_B:
-                if (TeamB.Count == 0)
+                if (TeamB.Count == 0 && !StatusPanel.activeSelf)
                 {
                     StatusPanel.SetActive(true);
 
