@@ -65,6 +65,23 @@ public class BattleTests
     }
 
     [Fact]
+    public void ASecondAttackerTakesTheClosestTargetThatNobodyAttacksYet()
+    {
+        MatrixGrid grid = Game.Sandbox(Army.ORCS, new[] { 0, 0 }, new[] { 0, 0 });
+        BattleManager manager = Object.FindObjectOfType<BattleManager>();
+        var teamA = Game.Units(grid.TeamA_Parent);
+        var teamB = Game.Units(grid.TeamB_Parent);
+        teamA[0].transform.position = new Vector3(-5f, 0f, 0f);
+        teamA[1].transform.position = new Vector3(5f, 0f, 0f);
+        teamB[0].transform.position = new Vector3(0f, 0f, 1f);
+        teamB[1].transform.position = new Vector3(0f, 0f, 20f);
+
+        Assert.Same(teamB[0].transform, manager.FindNearestTarget(teamA[0].transform, Teams.TEAM_A, teamA[0]));
+        Assert.Same(teamB[1].transform, manager.FindNearestTarget(teamA[1].transform, Teams.TEAM_A, teamA[1]));
+        Assert.Equal(new[] { 1, 1 }, teamB.Select(u => u.CurrentAttackers));
+    }
+
+    [Fact]
     public void ASandboxBattleThatTeamALosesIsWonByTheCpu()
     {
         MatrixGrid grid = Game.Sandbox(Army.ORCS, new[] { 0 }, new[] { 1 });

@@ -398,6 +398,9 @@ public class AIBehaviour : MonoBehaviour {
                     }
                 }
             }
+
+            if (bestTarget != null)
+                break;
         }
         return bestTarget;
     }

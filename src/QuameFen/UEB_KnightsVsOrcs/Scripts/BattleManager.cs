@@ -172,6 +172,9 @@ public class BattleManager : MonoBehaviour {
 					ClosestTarget = Targets[i].AITransform;
 				}
 			}
+
+			if (ClosestTarget != null)
+				break;
 		}
 
 		return ClosestTarget;
