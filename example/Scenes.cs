@@ -130,7 +130,6 @@ public static class Scenes
         projectile.FireSound = new AudioClip("Fire");
         if (explosive)
         {
-            bullet.AddComponent<Collider>();
             projectile.isExplosive = true;
             projectile.ExplosionRadius = 3f;
             projectile.ExplosionSound = new AudioClip("Explosion");

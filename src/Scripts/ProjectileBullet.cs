@@ -50,6 +50,7 @@ public class ProjectileBullet : MonoBehaviour {
         {
             Exploded = true;
             ActivateExplosion();            
+            DespawnObject(DestroyTime);
         }
         else 
         {   
