@@ -82,6 +82,35 @@ public class BattleTests
     }
 
     [Fact]
+    public void AnAttackerWhoseTargetLeavesAndComesBackKeepsOneAttackPace()
+    {
+        MatrixGrid grid = Game.Sandbox(Army.ORCS, new[] { 3 }, new[] { 3 });
+        AIBehaviour warchief = Game.Units(grid.TeamA_Parent)[0], target = Game.Units(grid.TeamB_Parent)[0];
+        Assert.True(Host.RunUntil(() => target.HP < 400, 30f));
+
+        target.transform.position += new Vector3(10f, 0f, 0f);
+        Assert.True(Host.RunUntil(() => warchief.AIState == AIBehaviour.States.CHASING, 2f));
+        target.transform.position = warchief.transform.position + new Vector3(1f, 0f, 0f);
+        float hp = target.HP;
+        Host.Run(2.2f);
+        Assert.InRange(hp - target.HP, 80f, 160f);
+    }
+
+    [Fact]
+    public void AnAttackerThatKillsItsTargetKeepsOneAttackPaceOnTheNextOne()
+    {
+        MatrixGrid grid = Game.Sandbox(Army.ORCS, new[] { 3 }, new[] { 0, 3 });
+        AIBehaviour warchief = Game.Units(grid.TeamA_Parent)[0], grunt = Game.Units(grid.TeamB_Parent)[0], next = Game.Units(grid.TeamB_Parent)[1];
+        Host.Frame();
+        next.transform.position += new Vector3(40f, 0f, 0f);
+        Assert.True(Host.RunUntil(() => grunt.HP == 0, 30f));
+
+        next.transform.position = warchief.transform.position + new Vector3(1f, 0f, 0f);
+        Host.Run(2.2f);
+        Assert.InRange(400f - next.HP, 80f, 160f);
+    }
+
+    [Fact]
     public void ASandboxBattleThatTeamALosesIsWonByTheCpu()
     {
         MatrixGrid grid = Game.Sandbox(Army.ORCS, new[] { 0 }, new[] { 1 });

@@ -76,6 +76,7 @@ public class AIBehaviour : MonoBehaviour {
     int AttackStateIndex;
     float IdleTime;
     float AttackAnimTime;
+    Coroutine AttackRoutine;
 
 	// Use this for initialization
 	void Start () {
@@ -245,7 +246,11 @@ public class AIBehaviour : MonoBehaviour {
             if(!AttackStarted)
             {
                 AttackStarted = true;
-                StartCoroutine(StartAttack());
+                if(AttackRoutine != null)
+                {
+                    StopCoroutine(AttackRoutine);
+                }
+                AttackRoutine = StartCoroutine(StartAttack());
             }
         }
         else if(!TargetAI || !TargetAI.IsAlive)
@@ -279,14 +284,14 @@ public class AIBehaviour : MonoBehaviour {
                     else
                     {
                         ChangeAIState(States.SEARCHING);
-                        StopCoroutine(StartAttack());
+                        yield break;
                     }                    
                 }
             }
             else if (CalculateDistance() > AttackRange)
             {
                 ChangeAIState(States.CHASING);
-                StopCoroutine(StartAttack());
+                yield break;
             }
             yield return AttackDelay_c;
         }        
