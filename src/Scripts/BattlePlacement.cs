@@ -370,7 +370,7 @@ public class BattlePlacement : MonoBehaviour
         {
             for (int x = 0; x < Columns; ++x)
             {
-                GameObject GridCell = Instantiate(UICell, Parent.transform.position, Quaternion.identity) as GameObject;
+                GameObject GridCell = Instantiate(UICell, Parent.position, Quaternion.identity);
                 GridCell.transform.SetParent(Parent);
                 GridCell.transform.localScale = new Vector3(1f, 1f, 1f);
                 GridCell.GetComponent<UIGridCell>().CacheMatrix(y, x);
@@ -399,7 +399,7 @@ public class BattlePlacement : MonoBehaviour
     {
         for (int i = 0; i < Characters.Count; ++i)
         {
-            GameObject Character = Instantiate(CharacterButton, Parent.position, Quaternion.identity) as GameObject;
+            GameObject Character = Instantiate(CharacterButton, Parent.position, Quaternion.identity);
             Character.transform.SetParent(Parent);
             Character.transform.localScale = new Vector3(1f, 1f, 1f);
             AssignCharacterProperties(Characters[i], Character.GetComponent<CharacterButton>(), TeamIdentifier);
@@ -432,7 +432,7 @@ public class BattlePlacement : MonoBehaviour
         OutlineObject.SetActive(false);
 
         //Destroy Characters
-        foreach (Transform Character in OrcsPanel.transform)
+        foreach (Transform Character in OrcsPanel)
         {
             Destroy(Character.gameObject);
         }

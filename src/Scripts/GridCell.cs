@@ -12,7 +12,7 @@ public class GridCell : MonoBehaviour {
 
     public void SpawnObject(int ID, GameObject Obj, Transform Parent, CellProperties ObjectProperties)
     {
-        GameObject Spawn = Instantiate(Obj, transform.position, Quaternion.identity) as GameObject;
+        GameObject Spawn = Instantiate(Obj, transform.position, Quaternion.identity);
         TempAI = Spawn.GetComponent<AIBehaviour>();
 
         Spawn.transform.SetParent(Parent);

@@ -80,7 +80,7 @@ public class ProjectileWeapon : MonoBehaviour {
             TempBullet.LayerIndex = LayerIndex;
         }
         
-        clone.GetComponent<Rigidbody>().AddForce(clone.transform.forward * BulletForce);
+        clone.GetComponent<Rigidbody>().AddForce(clone.forward * BulletForce);
         TempBullet = null;
     }
 

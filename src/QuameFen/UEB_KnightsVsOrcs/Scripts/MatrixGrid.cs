@@ -73,14 +73,14 @@ public class MatrixGrid : MonoBehaviour {
         TeamAQtySlider.value = TeamA.Count;
         TeamBQtySlider.value = TeamB.Count;
 
-        for (var Index = 0; Index < TeamA_T.transform.childCount; Index++ )
+        for (var Index = 0; Index < TeamA_T.childCount; Index++ )
         {
-            TeamA_T.GetChild(Index).transform.position = new Vector3(0,-0.36f,0);
+            TeamA_T.GetChild(Index).position = new Vector3(0,-0.36f,0);
         }
 
-        for (var Index = 0; Index < TeamB_T.transform.childCount; Index++)
+        for (var Index = 0; Index < TeamB_T.childCount; Index++)
         {
-            TeamB_T.GetChild(Index).transform.position = new Vector3(0, -0.36f, 0);
+            TeamB_T.GetChild(Index).position = new Vector3(0, -0.36f, 0);
         }
 
         playerName = SaveData.Instance.PlayerName;
@@ -107,7 +107,7 @@ public class MatrixGrid : MonoBehaviour {
             int col_index = 0;
             for (; y < Columns * CellOffset; y += CellOffset)
             {
-                GameObject cell = Instantiate(Cell, Vector3.zero, ParentObj.transform.rotation) as GameObject;
+                GameObject cell = Instantiate(Cell, Vector3.zero, ParentObj.rotation);
                 cell.transform.SetParent(ParentObj);
                 cell.transform.localPosition = new Vector3(x, 0, y);
                 cell.transform.localScale = new Vector3(1, 0.03f, 1);
