@@ -275,7 +275,7 @@ public class AIBehaviour : MonoBehaviour {
             {
                 if(LookAtTarget() > 0.9f)
                 {
-                    if(TargetAI != null && TargetAI != null)
+                    if(TargetAI != null)
                     {                        
                         UpdateAnimator(AttackState[AttackStateIndex]);
                         AttackAnimTime = Anim.GetCurrentAnimatorStateInfo(0).length;
@@ -487,9 +487,7 @@ public class AIBehaviour : MonoBehaviour {
 
     //Enable/Disabe NavMeshAgent 
     void ToggleAgent(bool CanMove) {
-        bool Set = true;
-        bool UnSet = false;
-        if (CanMove == UnSet)
+        if (!CanMove)
         {
             if(Agent.isOnNavMesh)
             {
@@ -499,7 +497,7 @@ public class AIBehaviour : MonoBehaviour {
             Agent.enabled = false;
             Obstacle.enabled = true;
         }
-        else if(CanMove == Set)
+        else if(CanMove)
         {
             Obstacle.enabled = false;
             Agent.enabled = true;

@@ -162,7 +162,7 @@ public class BattleManager : MonoBehaviour {
 			for (var i = 0; i < Targets.Count; i++)
 			{
 				Vector3 Distance = Targets[i].AITransform.position - CurrentPos;
-				float Targetdistance = (Distance).sqrMagnitude;
+				float Targetdistance = Distance.sqrMagnitude;
 
 				AIBehaviour TargetAI = Targets[i].AI;
 
