@@ -497,7 +497,7 @@ public class AIBehaviour : MonoBehaviour {
             Agent.enabled = false;
             Obstacle.enabled = true;
         }
-        else if(CanMove)
+        else
         {
             Obstacle.enabled = false;
             Agent.enabled = true;
